@@ -1,0 +1,116 @@
+/*
+ * Holds what both ends of a WCF backup exchange share. Backup supplies the reply strings, the size
+ * limits and a buffered BasicHttpBinding. QueryRlt and CmdRlt carry a byte result code with
+ * message text, and QueryRlt also carries a list of file names. TransFileMessage sends a file's
+ * folder, name and outcome as SOAP headers and the file's bytes as the message body stream.
+ */
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+
+namespace Common
+{
+    #region 备份传输
+
+    /// <summary>Backup交互协议常值Class
+    /// </summary>
+    public class Backup
+    {
+        /// <summary>服务器消息前缀Const值
+        /// </summary>
+        public const string Server = "SERVER: ";
+        /// <summary>Success的回应Const值
+        /// </summary>
+        public const string Success = "SUCCESS";
+        /// <summary>ERROR的回应Const值
+        /// </summary>
+        public const string Error = "ERROR";
+
+        /// <summary>默认2的MB大小
+        /// </summary>
+        public const int MaxFileSize = 2 * 1024 * 1024;        
+        /// <summary>缓冲值, 20M
+        /// </summary>
+        private const int MaxBufferSize = 20 * 1024 * 1024;
+
+        /// <summary>Backup交互必定是Buffered模式的NewBinding方法
+        /// </summary>
+        public static BasicHttpBinding NewBinding()
+        {
+            var binding = new BasicHttpBinding();
+            // Buffered mode reads the whole message, including the file stream body, into memory
+            // before it is delivered, rather than streaming it.
+            binding.TransferMode = TransferMode.Buffered;
+            // Both limits take the same 20 MB value because buffered mode requires MaxBufferSize
+            // to equal MaxReceivedMessageSize. A message larger than this is refused when
+            // received, and the 2 MB MaxFileSize stays well under it.
+            binding.MaxReceivedMessageSize = binding.MaxBufferSize = MaxBufferSize;
+            return binding;
+        }
+    }
+
+    /// <summary>
+    /// 查询结果
+    /// </summary>
+    public class QueryRlt
+    {
+        public const int PageNum = 20;
+
+        /// <summary>
+        /// 结果
+        /// </summary>
+        public byte Result = 0;
+        /// <summary>
+        /// 结果信息
+        /// </summary>
+        public string Message = "";
+        /// <summary>
+        /// 文件名列表
+        /// </summary>
+        public List<string> Files = new List<string>();
+    }
+
+    /// <summary>
+    /// 操作结果
+    /// </summary>
+    public class CmdRlt
+    {
+        /// <summary>
+        /// 结果
+        /// </summary>
+        public byte Result = 0;
+        /// <summary>
+        /// 结果信息
+        /// </summary>
+        public string Message = "";
+    }
+
+    /// <summary>传输的文件及信息
+    /// </summary>
+    [MessageContract]
+    public class TransFileMessage
+    {
+        /// <summary>文件组, 如Method
+        /// </summary>
+        [MessageHeader]
+        public string Folder = "";
+        /// <summary>文件名
+        /// </summary>
+        [MessageHeader]
+        public string Name = "";
+        /// <summary>操作结果, success/err
+        /// </summary>
+        [MessageHeader]
+        public string RetResult = "";
+        /// <summary>操作结果信息
+        /// </summary>
+        [MessageHeader]
+        public string RetMessage = "";
+
+        /// <summary>文件数据流
+        /// </summary>
+        [MessageBodyMember]
+        public Stream stream = new MemoryStream(new byte[10]);
+    }
+    #endregion
+}
