@@ -112,5 +112,23 @@ namespace Common
         [MessageBodyMember]
         public Stream stream = new MemoryStream(new byte[10]);
     }
+    /// <summary>备份服务器接口, 服务端与 U20 共用
+    /// </summary>
+    [ServiceContract]
+    public interface IU2000Server
+    {
+        /// <summary>比较备份文件的校验字符串: 1 无此文件, 2 读取失败, 3 一致, 4 不一致
+        /// </summary>
+        [OperationContract]
+        CmdRlt Verify(string folder, string name, string make);
+        /// <summary>下载: RetResult "0" 无此文件, "1" 成功, "2" 读取失败
+        /// </summary>
+        [OperationContract]
+        TransFileMessage DownLoad(TransFileMessage request);
+        /// <summary>删除: 1 无此文件, 2 已删除
+        /// </summary>
+        [OperationContract]
+        CmdRlt DeleteFile(string folder, string name);
+    }
     #endregion
 }

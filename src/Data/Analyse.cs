@@ -1,0 +1,36 @@
+/*
+ * The engine as U20 uses it: its peaks are Peak objects, which can be selected, shown and clicked.
+ */
+using System;
+using System.Drawing;
+using Common.Display;
+using U2000.analysis;
+
+namespace Common.Data
+{
+    public class Analyse : analyse
+    {
+        protected override peak NewPeak() { return new Peak(); }
+    }
+
+    public class Peak : peak, IDisposable
+    {
+        public bool selected;
+
+        /// <summary>峰在显示范围内
+        /// </summary>
+        public bool InDisplay(DisLg lg)
+        {
+            throw new NotImplementedException("Analysis engine");
+        }
+        /// <summary>点(min, 信号)落在峰上
+        /// </summary>
+        public bool Contain(PointF point)
+        {
+            throw new NotImplementedException("Analysis engine");
+        }
+        /// <summary>峰不持有外部资源, 释放后仍完整可用
+        /// </summary>
+        public void Dispose() { }
+    }
+}
