@@ -1,30 +1,17 @@
 /*
- * The experiment information of a run (U20.U2000_expinfo, Content records of item and values), to
- * print and picture.
+ * The experiment information of a run (U20.U2000_expinfo): the same Content records as the
+ * instrument configuration, printed and pictured the same way.
  */
-using System;
 using System.Drawing;
+using Common.ICtrls;
 using Common.MethodUC;
 
 namespace Common
 {
-    public class ExpInfoPrint
+    public class ExpInfoPrint : IcInfo
     {
-        public ExpInfoPrint(string expinfo)
-        {
-            throw new NotImplementedException("Run files");
-        }
-        public void Init(ReportEdit rptEdit)
-        {
-            throw new NotImplementedException("Report preview and print");
-        }
-        public bool Print(Graphics g, Rectangle margin, ref float y)
-        {
-            throw new NotImplementedException("Report preview and print");
-        }
-        public Bitmap CreateEiImage(ReportEdit rptEdit)
-        {
-            throw new NotImplementedException("Run files");
-        }
+        public ExpInfoPrint(string expinfo) : base(expinfo) { }
+        public void Init(ReportEdit rptEdit) { Init(null, rptEdit, Rectangle.Empty); }
+        public Bitmap CreateEiImage(ReportEdit rptEdit) { return CreateIcImage(null, rptEdit); }
     }
 }

@@ -1,11 +1,13 @@
 /*
  * The instrument configuration as Content and CusTable write it (U20.U2000_insconfig), read back
- * into its loose items and its tables, to print, picture and draw.
+ * into its loose items and its tables. Items print as lines and tables as grids, a line at a time,
+ * so a page break resumes at the line that did not fit; CreateIcImage draws the same into a picture.
  */
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using Common.Display;
 using Common.MethodUC;
 
@@ -14,10 +16,43 @@ namespace Common.ICtrls
     public class IcInfo
     {
         public List<IcTable> IcTables = new List<IcTable>();
+        /// <summary>打印行: 松散项目(表为 null)或表的表头及各行
+        /// </summary>
+        private List<KeyValuePair<IcTable, string[]>> lines = new List<KeyValuePair<IcTable, string[]>>();
+        private Font font;
+        /// <summary>下一打印行
+        /// </summary>
+        private int cursor;
 
         public IcInfo(string insconfig)
         {
-            throw new NotImplementedException("Run files");
+            IcTable table = null;
+            foreach (var record in insconfig.Split(new[] { "|&+" }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string tag = record.StartsWith("[lgTable.") ? record.Substring(0, record.IndexOf(']') + 1) : null;
+                string[] fields = (tag == null ? record : record.Substring(tag.Length)).Split('|');
+                switch (tag)
+                {
+                    case null:
+                        lines.Add(new KeyValuePair<IcTable, string[]>(null, fields));
+                        break;
+                    case CusTable.style:
+                        IcTables.Add(table = new IcTable());
+                        Enum.TryParse(fields[0], out table.Style);
+                        break;
+                    case CusTable.column:
+                        table.Columns = fields;
+                        lines.Add(new KeyValuePair<IcTable, string[]>(table, fields));
+                        break;
+                    case CusTable.align:
+                        table.Aligns = fields.Select(f => (StringAlignment)Enum.Parse(typeof(StringAlignment), f)).ToArray();
+                        break;
+                    case CusTable.row:
+                        table.Rows.Add(new IcRow(fields.Select(f => float.TryParse(f, out float v) ? v : float.NaN).ToArray()));
+                        lines.Add(new KeyValuePair<IcTable, string[]>(table, fields));
+                        break;
+                }
+            }
         }
         public void Init(GraphOpt opt, ReportEdit rptEdit, Rectangle margin)
         {
@@ -27,13 +62,59 @@ namespace Common.ICtrls
         {
             throw new NotImplementedException("Report preview and print");
         }
+        /// <summary>同样内容的图片, 无内容为 1x1
+        /// </summary>
         public Bitmap CreateIcImage(GraphOpt opt, ReportEdit rptEdit)
         {
-            throw new NotImplementedException("Run files");
+            font = rptEdit.Page.ValueFont;
+            SizeF size;
+            using (var b = new Bitmap(1, 1))
+            using (var g = Graphics.FromImage(b))
+                size = new SizeF(lines.Count == 0 ? 1 : lines.Max(l => widths(g, l).Sum()) + 1, lines.Count * font.GetHeight(g) + 1);
+            var image = new Bitmap((int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height));
+            using (var g = Graphics.FromImage(image))
+            {
+                g.Clear(Color.White);
+                float y = 0;
+                cursor = 0;
+                draw(g, 0, image.Height + 1, ref y);
+            }
+            return image;
+        }
+
+        /// <summary>从 cursor 起逐行画到 bottom 为止; 画完返回 true
+        /// </summary>
+        private bool draw(Graphics g, float left, float bottom, ref float y)
+        {
+            float h = font.GetHeight(g);
+            for (; cursor < lines.Count; cursor++)
+            {
+                if (y + h > bottom) return false;
+                var line = lines[cursor];
+                var ws = widths(g, line);
+                float x = left;
+                for (int i = 0; i < line.Value.Length; i++)
+                {
+                    var rect = new RectangleF(x, y, ws[i], h);
+                    var sf = new StringFormat { Alignment = line.Key != null && i < line.Key.Aligns.Length ? line.Key.Aligns[i] : StringAlignment.Near };
+                    g.DrawString(line.Value[i], font, Brushes.Black, rect, sf);
+                    if (line.Key != null) g.DrawRectangle(Pens.Gray, x, y, ws[i], h);
+                    x += ws[i];
+                }
+                y += h;
+            }
+            return true;
+        }
+        /// <summary>各格宽度: 表按全表各列最宽, 松散项目按自身
+        /// </summary>
+        private float[] widths(Graphics g, KeyValuePair<IcTable, string[]> line)
+        {
+            var cells = line.Key == null ? new[] { line.Value } : lines.Where(l => l.Key == line.Key).Select(l => l.Value).ToArray();
+            return line.Value.Select((v, i) => cells.Max(c => i < c.Length ? g.MeasureString(c[i], font).Width : 0) + 4).ToArray();
         }
     }
 
-    /// <summary>一个 [lgTable.*] 表
+    /// <summary>一个 [lgTable.*] 表: 样式, 列, 对齐, 以及各行(时间在前)
     /// </summary>
     public class IcTable
     {
