@@ -21,13 +21,15 @@ namespace Common.Data
         /// </summary>
         public bool InDisplay(DisLg lg)
         {
-            throw new NotImplementedException("Analysis engine");
+            return lg.Full || (n2v.X >= lg.X1 && n1v.X <= lg.X2);
         }
         /// <summary>点(min, 信号)落在峰上
         /// </summary>
         public bool Contain(PointF point)
         {
-            throw new NotImplementedException("Analysis engine");
+            if (point.X < n1v.X || point.X > n2v.X || vs.Length < 2) return false;
+            int i = (int)Math.Round((point.X - n1v.X) / (n2v.X - n1v.X) * (vs.Length - 1));
+            return Math.Min(vs[i], bs[i]) <= point.Y && point.Y <= Math.Max(vs[i], bs[i]);
         }
         /// <summary>峰不持有外部资源, 释放后仍完整可用
         /// </summary>

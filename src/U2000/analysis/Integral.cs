@@ -98,9 +98,9 @@ namespace U2000.analysis
     {
         public ManualStyle style;
         public float time1, time2;
-        /// <summary>执行结果文字
+        /// <summary>执行结果文字, 未执行时为数据不足
         /// </summary>
-        public string result = "";
+        public string result = txts.U2000.NotEnoughField;
         public ManuCommand(ManualStyle style, float time1, float time2)
         {
             this.style = style; this.time1 = time1; this.time2 = time2;

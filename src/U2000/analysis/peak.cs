@@ -25,6 +25,9 @@ namespace U2000.analysis
         /// <summary>面积(unit·s), 峰高(unit)
         /// </summary>
         public float area, height;
+        /// <summary>半峰宽(min), 检峰的 MinWidth 用
+        /// </summary>
+        public float halfW;
         public string name = "", manu_name;
         public Cmpd cmpd;
         public string GroupName = "";

@@ -31,11 +31,25 @@ namespace U2000.data
         /// </summary>
         public void analysis(bool init, bool detect, bool manual)
         {
-            throw new NotImplementedException("Analysis engine");
+            if (init)
+            {
+                var raw = ordinate_values.ToArray();
+                // The background is resampled by time: sample i lies at i / freq seconds.
+                if (analyse.Integral.DeductBkgnd && background != null && background.smooth.Length > 0)
+                    for (int i = 0; i < raw.Length; i++)
+                        raw[i] -= background.smooth[Math.Min((int)Math.Round(i / analyse.argu.freq * background.freq), background.smooth.Length - 1)];
+                analyse.Smooth(raw);
+            }
+            if (detect) analyse.Detect(calcu.WidthStyle, calcu.Width0, calcu.Width1);
+            if (manual)
+                foreach (var mc in analyse.Integral.mcs) analyse.Execute(mc, detector_unit);
+            PrepareRltPeaks();
         }
+        /// <summary>结果峰: 检出的各峰
+        /// </summary>
         public virtual void PrepareRltPeaks()
         {
-            throw new NotImplementedException("Analysis engine");
+            RltPeaks = new List<peak>(analyse.mpeaks);
         }
     }
 
