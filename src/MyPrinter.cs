@@ -34,7 +34,12 @@ namespace Common
 
     public class FuncDis
     {
-        public string LinkFunc(Compounds part, Cmpd cmpd) { throw new NotImplementedException("Calibration, amounts and the result table"); }
+        /// <summary>组分的校准函数, 以含量及其响应方式的名称写出, 如 "含量 = 2x + 0 (x: 面积)"
+        /// </summary>
+        public string LinkFunc(Compounds part, Cmpd cmpd)
+        {
+            return cmpd.func.GetEquationStr().Replace("y =", Txts.ItgResult.Amount + " =") + " (x: " + CompoundsUC.RetRespStyle(part.D.RespStyle) + ")";
+        }
     }
 
     /// <summary>表格的一部分(一页宽)

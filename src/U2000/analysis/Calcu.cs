@@ -3,7 +3,9 @@
  * choices, uncalibrated peaks, amount scaling, column data, the result table and four custom
  * formulas. From and Identical go through Write, so every setting Write keeps is copied and compared.
  */
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using U2000.calibrate;
@@ -86,5 +88,79 @@ namespace U2000.analysis
         /// <summary>报告中的一行, 无公式为 ""
         /// </summary>
         public string Line { get { return string.IsNullOrEmpty(formula) ? "" : header + " = " + formula; } }
+
+        /// <summary>峰的量的名称, 长者在前
+        /// </summary>
+        private static readonly string[] names = { "保留时间", "半峰宽", "峰宽", "面积", "峰高", "高度", "含量" };
+
+        /// <summary>公式对峰 pk 的值: 四则运算, 括号, √(作用于其后一项), 峰的量 (names), "组分N." 指第 N 个组分的峰
+        /// (cmpdPeak 给出, 找不到为 null); 公式有误为 NaN
+        /// </summary>
+        public float Value(peak pk, Func<int, peak> cmpdPeak)
+        {
+            string f = formula.Replace(" ", "");
+            int i = 0;
+            Func<char, bool> eat = c => { if (i < f.Length && f[i] == c) { i++; return true; } return false; };
+            Func<float> expr = null, factor = null;
+            Func<float> term = () =>
+            {
+                float v = factor();
+                while (true)
+                    if (eat('*') || eat('×')) v *= factor();
+                    else if (eat('/') || eat('÷')) v /= factor();
+                    else return v;
+            };
+            expr = () =>
+            {
+                float v = term();
+                while (true)
+                    if (eat('+')) v += term();
+                    else if (eat('-')) v -= term();
+                    else return v;
+            };
+            factor = () =>
+            {
+                if (eat('-')) return -factor();
+                if (eat('√')) return (float)Math.Sqrt(factor());
+                if (eat('('))
+                {
+                    float v = expr();
+                    if (!eat(')')) throw new FormatException();
+                    return v;
+                }
+                int start = i;
+                while (i < f.Length && (char.IsDigit(f[i]) || f[i] == '.')) i++;
+                if (i > start) return float.Parse(f.Substring(start, i - start), CultureInfo.InvariantCulture);
+                var p = pk;
+                if (f.Substring(i).StartsWith("组分"))
+                {
+                    i += 2;
+                    while (i < f.Length && char.IsDigit(f[i])) i++;
+                    p = cmpdPeak(int.Parse(f.Substring(start + 2, i - start - 2)));
+                    if (!eat('.')) throw new FormatException();
+                }
+                string name = names.First(n => f.Substring(i).StartsWith(n));
+                i += name.Length;
+                if (p == null) return float.NaN;
+                switch (name)
+                {
+                    case "保留时间": return p.pkv.X;
+                    case "半峰宽": return p.halfW;
+                    case "峰宽": return p.wthR.X - p.wthL.X;
+                    case "面积": return p.area;
+                    case "含量": return p.amount;
+                    default: return p.height;
+                }
+            };
+            try
+            {
+                float v = expr();
+                return i == f.Length ? v : float.NaN;
+            }
+            catch (Exception)
+            {
+                return float.NaN;
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@
  * One detected peak: its signal and baseline from sample pf1 on, its marks (minutes, signal), and
  * its results.
  */
+using System.Collections.Generic;
 using System.Drawing;
 using U2000.calibrate;
 
@@ -28,6 +29,12 @@ namespace U2000.analysis
         /// <summary>半峰宽(min), 检峰的 MinWidth 用
         /// </summary>
         public float halfW;
+        /// <summary>含量, 及面积, 峰高, 含量占结果峰的 %; 信噪比 (PrepareRltPeaks 算出, 结果表用)
+        /// </summary>
+        public float amount = float.NaN, areaPer, heightPer, amountPer, sn = float.NaN;
+        /// <summary>自定义列的标题及值 (PrepareRltPeaks 算出, 结果表用)
+        /// </summary>
+        public KeyValuePair<string, float>[] customs = new KeyValuePair<string, float>[0];
         public string name = "", manu_name;
         public Cmpd cmpd;
         public string GroupName = "";

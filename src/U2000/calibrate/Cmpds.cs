@@ -91,7 +91,8 @@ namespace U2000.calibrate
         /// </summary>
         public string group = "";
         public List<Level> levels = new List<Level>();
-        public CalFunc func = new CalFunc();
+        public CalFunc func;
+        public Cmpd() { func = new CalFunc(levels); }
     }
 
     /// <summary>校准级别

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using U2000.analysis;
 using U2000.calibrate;
 
@@ -45,11 +46,46 @@ namespace U2000.data
                 foreach (var mc in analyse.Integral.mcs) analyse.Execute(mc, detector_unit);
             PrepareRltPeaks();
         }
-        /// <summary>结果峰: 检出的各峰
+        /// <summary>结果峰: 峰属于峰顶落在其 PeakRT ± timeWidth/2 内的组分(多个则最近者); 算出各峰的含量, 组,
+        /// 信噪比及自定义列, 按 calcu.ResultStyle 选出结果峰, 再算各峰占结果峰的百分比
         /// </summary>
         public virtual void PrepareRltPeaks()
         {
-            RltPeaks = new List<peak>(analyse.mpeaks);
+            var peaks = analyse.mpeaks;
+            foreach (var pk in peaks)
+                pk.cmpd = cmpds.List.Where(c => Math.Abs(pk.pkv.X - c.PeakRT) <= c.timeWidth / 2).OrderBy(c => Math.Abs(pk.pkv.X - c.PeakRT)).FirstOrDefault();
+            Func<Cmpd, peak> find = c => peaks.Find(p => p.cmpd == c);
+            Func<peak, RespStyle, float> resp = (p, style) => style == RespStyle.Area ? p.area : p.height;
+            foreach (var pk in peaks)
+            {
+                var c = pk.cmpd;
+                if (c == null) pk.amount = resp(pk, calcu.UncalStyle) * calcu.UncalFactor;
+                else if (cmpds.AmtStyle == AmtStyle.Internal && c.istd != null)
+                {
+                    var ipk = find(c.istd);
+                    pk.amount = ipk == null ? float.NaN : c.func.Amount(resp(pk, cmpds.RespStyle) / resp(ipk, cmpds.RespStyle)) * c.istdAmount;
+                }
+                else pk.amount = c.func.Amount(resp(pk, cmpds.RespStyle));
+                if (calcu.UseAmtScale) pk.amount *= calcu.AmtScaleF;
+                pk.GroupName = c == null ? "" : c.group;
+                // S/N = 2H/h, h being the noise of the last peak-to-peak command.
+                pk.sn = analyse.baseTest1 > 0 ? 2 * pk.height / analyse.baseTest1 : float.NaN;
+            }
+            foreach (var pk in peaks)
+                pk.customs = calcu.CusCalcus.Select(cc => new KeyValuePair<string, float>(cc.header, string.IsNullOrEmpty(cc.formula) ? float.NaN :
+                    cc.Value(pk, n => n >= 1 && n <= cmpds.List.Count ? find(cmpds.List[n - 1]) : null))).ToArray();
+
+            var rlt = calcu.ResultStyle == 0 ? peaks : calcu.ResultStyle == 1 ? peaks.Where(p => p.cmpd != null) : cmpds.List.Select(find).Where(p => p != null);
+            if (calcu.HideInternal) rlt = rlt.Where(p => !cmpds.List.Any(c => c.istd != null && c.istd == p.cmpd));
+            RltPeaks = rlt.ToList();
+            analyse.groups = RltPeaks.Select(p => p.GroupName).Where(g => g != "").Distinct().ToList();
+            float area = RltPeaks.Sum(p => p.area), height = RltPeaks.Sum(p => p.height), amount = RltPeaks.Where(p => !float.IsNaN(p.amount)).Sum(p => p.amount);
+            foreach (var pk in peaks)
+            {
+                pk.areaPer = 100 * pk.area / area;
+                pk.heightPer = 100 * pk.height / height;
+                pk.amountPer = 100 * pk.amount / amount;
+            }
         }
     }
 
