@@ -30,15 +30,17 @@ public class CdfTests
         u.operator_name = "张";
         u.sample_injection_volume = 20;
         u.actual_delay_time = 0.5f;
+        u.detector_unit = "mAu";
+        u.method.ItgResult.Integral.SampleAmount = 2;
         Assert.True(u.ExportCDF());
 
         var r = Loaded(Path.Combine(dir, "run.cdf"));
         Assert.Equal(u.ordinate_values, r.ordinate_values);
         Assert.Equal(10, r.analyse.argu.freq, 3);
-        Assert.Equal(new[] { "标题 T1", "HPLC", "UV", "M1", "c", "20240102030405+0800", "seconds", "张" },
-            new[] { r.experiment_title, r.separation_experiment_type, r.detector_name, r.detection_method_name,
+        Assert.Equal(new[] { "标题 T1", "HPLC", "UV", "mAu", "M1", "c", "20240102030405+0800", "seconds", "张" },
+            new[] { r.experiment_title, r.separation_experiment_type, r.detector_name, r.detector_unit, r.detection_method_name,
                 r.detection_method_comments, r.injection_date_time_stamp, r.retention_unit, r.operator_name });
-        Assert.Equal(new[] { 20, 0.5f }, new[] { r.sample_injection_volume, r.actual_delay_time });
+        Assert.Equal(new[] { 20, 0.5f, 2 }, new[] { r.sample_injection_volume, r.actual_delay_time, r.method.ItgResult.Integral.SampleAmount });
 
         Assert.True(u.ExportCDF());
         Assert.True(File.Exists(Path.Combine(dir, "run(2).cdf")));

@@ -2012,6 +2012,7 @@ namespace Common.Data
                 cdf.separation_experiment_type = separation_experiment_type;
                 cdf.sample_injection_volume = sample_injection_volume;
                 cdf.detector_name = detector_name;
+                cdf.detector_unit = detector_unit;
                 cdf.detection_method_name = detection_method_name;
                 cdf.detection_method_comments = detection_method_comments;
                 cdf.injection_date_time_stamp = injection_date_time_stamp;
@@ -2019,6 +2020,7 @@ namespace Common.Data
                 cdf.operator_name = operator_name;
                 cdf.ordinate_values = ordinate_values;
                 cdf.actual_delay_time = actual_delay_time;
+                cdf.sample_amount = method.ItgResult.Integral.SampleAmount;
                 cdf.actual_sampling_interval = 1 / analyse.argu.freq;
                 cdf.actual_run_time_length = ordinate_values.Count * cdf.actual_sampling_interval;
                 return cdf.Save(ref file);
