@@ -32,11 +32,27 @@ namespace Common.Display
         /// </summary>
         public bool Valid { get { return !linked && values != null && values.Length > 0; } }
 
-        /// <summary>屏幕上的曲线点
+        /// <summary>屏幕上的曲线点: 显示时间范围内的样点, 每个像素列至多一点; 无可画时为 null
         /// </summary>
         public PointF[] AsyncWritePlay(FrameDis dis)
         {
-            throw new NotImplementedException("Drawing a run");
+            if (values == null || values.Length == 0) return null;
+            int i1 = Math.Max(0, (int)Math.Floor(dis.disLg.X1 * freq60));
+            int i2 = Math.Min(values.Length - 1, (int)Math.Ceiling(dis.disLg.X2 * freq60));
+            if (i2 < i1) return null;
+            int step = (i2 - i1) / Math.Max(1, dis.rect.Width) + 1;
+            var ss = new PointF[(i2 - i1) / step + 1];
+            float last = values[i1];
+            for (int n = 0; n < ss.Length; n++)
+            {
+                // Of a column's samples the one farthest from the previous point, so narrow peaks keep their tips.
+                int a = i1 + n * step, k = a;
+                for (int j = a + 1; j < a + step && j <= i2; j++)
+                    if (Math.Abs(values[j] - last) > Math.Abs(values[k] - last)) k = j;
+                last = values[k];
+                ss[n] = dis.lgToScr(new PointF(k / freq60, values[k] + offset), true);
+            }
+            return ss;
         }
         public void Read(BinaryReader br)
         {

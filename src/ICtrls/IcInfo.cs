@@ -2,6 +2,7 @@
  * The instrument configuration as Content and CusTable write it (U20.U2000_insconfig), read back
  * into its loose items and its tables. Items print as lines and tables as grids, a line at a time,
  * so a page break resumes at the line that did not fit; CreateIcImage draws the same into a picture.
+ * A program table (gradient, flow...) also draws itself over a run's time axis.
  */
 using System;
 using System.Collections.Generic;
@@ -123,17 +124,32 @@ namespace Common.ICtrls
         public StringAlignment[] Aligns = new StringAlignment[0];
         public List<IcRow> Rows = new List<IcRow>();
 
+        /// <summary>程序随时间画出: 每个数值列一条折线(时间, 值), 线型依次取 ds_item
+        /// </summary>
         public void Draw(FrameDis dis, Color color, AuxStyle style)
         {
-            throw new NotImplementedException("Drawing a run");
+            int n = Rows.Count == 0 ? 0 : Rows.Max(r => r.abcd.Length);
+            for (int c = 0; c < n; c++)
+            {
+                // Rows read back as text may leave a cell empty (NaN); it gets no point.
+                var lgs = Rows.Where(r => c < r.abcd.Length && !float.IsNaN(r.abcd[c])).Select(r => new PointF(r.time, r.abcd[c])).ToArray();
+                dis.DrawLines2(color, lgs, ds_item(c));
+            }
         }
+        /// <summary>在梯度的各时间点写出其值
+        /// </summary>
         public void DrawGradientLabels(FrameDis dis)
         {
-            throw new NotImplementedException("Drawing a run");
+            foreach (var r in Rows)
+                foreach (var v in r.abcd)
+                    if (!float.IsNaN(v)) dis.DrawStringL(v.ToString(), dis.lgToScr(new PointF(r.time, v), true), Color.Black);
         }
+        private static readonly DashStyle[] dashes = { DashStyle.Solid, DashStyle.Dash, DashStyle.Dot, DashStyle.DashDot, DashStyle.DashDotDot };
+        /// <summary>第 i 种线型, 循环使用
+        /// </summary>
         public static DashStyle ds_item(int i)
         {
-            throw new NotImplementedException("Drawing a run");
+            return dashes[i % dashes.Length];
         }
     }
 }
