@@ -2,7 +2,6 @@
  * One archived version of a run's method: who archived it, its parent version, the method, and the
  * changes it records.
  */
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -41,13 +40,24 @@ namespace Common.Data
                 bw.Write(it.item); bw.Write(it.value1); bw.Write(it.value2);
             }
         }
+        private RptPage page;
+        /// <summary>下一打印项, -1 为标题
+        /// </summary>
+        private int cursor;
+
         public void Init(ReportEdit rptEdit)
         {
-            throw new NotImplementedException("Report preview and print");
+            page = rptEdit.Page;
+            cursor = -1;
         }
+        /// <summary>标题(档名, 用户, 上一档), 然后各修改项; 页满返回 false, 下次从未打的一项续打
+        /// </summary>
         public bool Print(Graphics g, Rectangle margin, ref float y)
         {
-            throw new NotImplementedException("Report preview and print");
+            for (; cursor < items.Count; cursor++)
+                if (!(cursor < 0 ? MyPrinter.String(g, page, margin, ref y, name, text + (pname == "" ? "" : "  ← " + pname))
+                    : MyPrinter.String(g, page, margin, ref y, "    " + items[cursor].item, items[cursor].value1 + " / " + items[cursor].value2))) return false;
+            return true;
         }
     }
 }

@@ -57,11 +57,14 @@ namespace Common.ICtrls
         }
         public void Init(GraphOpt opt, ReportEdit rptEdit, Rectangle margin)
         {
-            throw new NotImplementedException("Report preview and print");
+            font = rptEdit.Page.ValueFont;
+            cursor = 0;
         }
+        /// <summary>从上次停下的行续打; 页满返回 false
+        /// </summary>
         public bool Print(Graphics g, Rectangle margin, ref float y)
         {
-            throw new NotImplementedException("Report preview and print");
+            return draw(g, margin.Left, margin.Bottom, ref y);
         }
         /// <summary>同样内容的图片, 无内容为 1x1
         /// </summary>
