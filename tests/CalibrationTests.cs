@@ -37,6 +37,7 @@ public class CalibrationTests
     public void AmountsComeFromTheCalibrationsAndSettings()
     {
         u.calcu.UncalFactor = 0.5f;
+        Assert.Equal("-", u.AmountUnit);
         u.analysis(true, true, false);
         Assert.Equal(new[] { "A", "B", "", "C" }, u.RltPeaks.Select(p => p.name));
         Assert.Equal(Pk("A").area * 0.01f, Pk("A").amount, 3);
@@ -50,6 +51,8 @@ public class CalibrationTests
         b.istdAmount = 5;
         u.calcu.UseAmtScale = true;
         u.calcu.AmtScaleF = 1000;
+        u.calcu.ScaleUnit = "μg";
+        Assert.Equal("μg", u.AmountUnit);
         u.cmpds.RespStyle = RespStyle.Height;
         u.PrepareRltPeaks();
         Assert.Equal(5000 * Pk("B").height / Pk("A").height, Pk("B").amount, 1);
@@ -66,13 +69,21 @@ public class CalibrationTests
     [Fact]
     public void ResultColumnsGroupsAndCustomFormulas()
     {
-        u.calcu.CusCalcus[1].header = "R";
-        u.calcu.CusCalcus[1].formula = "√面积/2 + 峰高 * (保留时间 - 1) / 组分1.面积";
+        // The help text's examples of custom formulas (txtAbout, "计算-自定义列").
+        var formulas = new[] { "√面积/2 + 峰高", "√(面积/2)", "(面积+高度)/2", "面积/组分1.面积" };
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Contains(formulas[i].Replace(" ", ""), new Common.txtAbout().AboutDescriptOff.Replace(" ", ""));
+            u.calcu.CusCalcus[i].header = "F" + (i + 1);
+            u.calcu.CusCalcus[i].formula = formulas[i];
+        }
         u.analysis(true, true, false);
         var pa = Pk("A");
         var pc = Pk("C");
-        Assert.Equal((float)Math.Sqrt(pc.area) / 2 + pc.height * (pc.pkv.X - 1) / pa.area, (float)ItgResultUC.pk_result(pc, false, "clmCustom2", "R"), 4);
-        Assert.Equal(ItgResultUC.pk_result(pc, false, "clmCustom2", "R"), ItgResultUC.pk_result(pc, true, "clmCustom4", "R"));
+        var values = new[] { Math.Sqrt(pc.area) / 2 + pc.height, Math.Sqrt(pc.area / 2), (pc.area + pc.height) / 2, pc.area / pa.area };
+        for (int i = 0; i < 4; i++) Assert.Equal(values[i], (float)ItgResultUC.pk_result(pc, false, "clmCustom" + (i + 1), null), 3);
+        // Another run's column shows the value whose header matches.
+        Assert.Equal(ItgResultUC.pk_result(pc, false, "clmCustom2", null), ItgResultUC.pk_result(pc, true, "clmCustom4", "F2"));
         Assert.True(float.IsNaN((float)ItgResultUC.pk_result(pc, true, "clmCustom2", "X")));
         Assert.Equal("C", ItgResultUC.pk_result(pc, false, "clmCmpdName", null));
         Assert.Equal(pc.areaPer, ItgResultUC.pk_result(pc, false, "clmAreaPer", null));
@@ -84,7 +95,7 @@ public class CalibrationTests
         Assert.Equal(pc.area, (float)ItgResultUC.gp_result("G", false, "clmArea", rps), 3);
         u.calcu.CusCalcus[1].formula = "面积 +";
         u.PrepareRltPeaks();
-        Assert.True(float.IsNaN((float)ItgResultUC.pk_result(pc, false, "clmCustom2", "R")));
+        Assert.True(float.IsNaN((float)ItgResultUC.pk_result(pc, false, "clmCustom2", null)));
     }
 
     [Fact]

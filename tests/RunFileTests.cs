@@ -77,6 +77,12 @@ public class RunFileTests : IDisposable
         Assert.Equal(90, tab.Rows[1].flow);
         Assert.True(r.IcImage.Width > 10 && r.EiImage.Height > 5);
         Assert.True(r.rWrite);
+        // Without the USB key there is no check string, so an own run reads as unmodified.
+        r.SetMake();
+        r.experiment_title = "T2";
+        Assert.Equal("", r.U2000_make);
+        Assert.False(r.Modified);
+        Assert.Equal("", r.PrefixName);
 
         // A new owner adds one entry to the owner history.
         r.U2000_current = u2.UI;
@@ -99,6 +105,7 @@ public class RunFileTests : IDisposable
         Assert.Equal(3 / 120f, u.analyse.argu.freq, 5);
         Assert.Equal("mAu", u.detector_unit);
         Assert.False(u.IsMy);
+        Assert.Equal("外部.", u.PrefixName);
 
         var dat = Path.Combine(dir, "a.dat");
         using (var bw = new BinaryWriter(File.Create(dat)))
