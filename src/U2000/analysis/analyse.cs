@@ -142,7 +142,7 @@ namespace U2000.analysis
             int n = s.Length, k = Math.Max(3, (int)(Integral.MinWidth * Freq60 / 5));
             if (n < 2 * k + 2) return;
             var d = new float[n];
-            for (int i = 1; i < n - 1; i++) d[i] = (s[i + 1] - s[i - 1]) / 2 * Freq60;
+            for (int i = 1; i < n - 1; i++) d[i] = slope(i);
             // state: 0 on the baseline; otherwise in a cluster, with run counting steep or flat samples.
             int start = 0, run = 0, state = 0;
             bool rise = false, fall = false;
@@ -172,8 +172,8 @@ namespace U2000.analysis
         private void cluster(int c1, int c2, int widthStyle, float width0, float width1)
         {
             var s = smooth;
-            float b1 = s[c1], slope = (s[c2] - s[c1]) / (c2 - c1);
-            Func<int, float> bl = i => b1 + slope * (i - c1);
+            float b1 = s[c1], step = (s[c2] - s[c1]) / (c2 - c1);
+            Func<int, float> bl = i => b1 + step * (i - c1);
             Func<int, float> r = i => s[i] - bl(i);
             int a = c1;
             for (int i = c1 + 1; i <= c2 + 1; i++)
@@ -186,7 +186,7 @@ namespace U2000.analysis
                 bool falling = false;
                 for (int j = a + 1; j < end; j++)
                 {
-                    float dj = sg * (s[j + 1] - s[j - 1]) / 2 * Freq60, thr = para(j / Freq60, p => p.Drift, Integral.Drift);
+                    float dj = sg * slope(j), thr = para(j / Freq60, p => p.Drift, Integral.Drift);
                     if (dj < -thr) falling = true;
                     if (falling && (lowest < 0 || sg * r(j) < sg * r(lowest))) lowest = j;
                     if (falling && dj > thr)
@@ -245,7 +245,7 @@ namespace U2000.analysis
                 {
                     var tp = side < 0 ? cross(p1, top, sg, bl, width1 / 100, -1) : cross(top, p2, sg, bl, width1 / 100, 1);
                     int i = Math.Min(Math.Max((int)Math.Round(tp.X * Freq60), 1), s.Length - 2);
-                    float ks = (s[i + 1] - s[i - 1]) / 2 * Freq60 - (bl(1) - bl(0)) * Freq60;
+                    float ks = slope(i) - (bl(1) - bl(0)) * Freq60;
                     Func<float, PointF> at = y => { float x = tp.X + (y - (tp.Y - blt(tp.X))) / ks; return new PointF(x, blt(x) + y); };
                     var pb = at(0);
                     var pts = new[] { tp, pb, at(sg * h), at(-sg * h / 10), new PointF(tp.X, blt(tp.X)) };
@@ -255,6 +255,10 @@ namespace U2000.analysis
             }
             mpeaks.Add(pk);
         }
+
+        /// <summary>平滑信号在样点 i 的斜率(unit/min)
+        /// </summary>
+        private float slope(int i) { return (smooth[i + 1] - smooth[i - 1]) / 2 * Freq60; }
 
         /// <summary>从 i1 到 i2 间信号穿过 frac 峰高的点(min, 信号); dir -1 为左侧(从峰顶向左找)
         /// </summary>
