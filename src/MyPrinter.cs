@@ -236,7 +236,23 @@ namespace Common
                 doc.DefaultPageSettings.PaperSize = new PaperSize("Report", page.Size.Width, page.Size.Height);
                 doc.DefaultPageSettings.Margins = page.Margins;
                 doc.BeginPrint += beginPrint;
-                doc.PrintPage += printPage;
+                // Mono's printer Graphics misplaces and drops text, but draws images right: each page is
+                // drawn into a page image at 300 dpi, which then fills the printer's page.
+                doc.PrintPage += (sender, e) =>
+                {
+                    using (var image = new Bitmap(page.Size.Width * 3, page.Size.Height * 3))
+                    {
+                        image.SetResolution(300, 300);
+                        using (var g = Graphics.FromImage(image))
+                        {
+                            g.ScaleTransform(3, 3);
+                            var pe = new PrintPageEventArgs(g, e.MarginBounds, e.PageBounds, e.PageSettings);
+                            printPage(sender, pe);
+                            e.HasMorePages = pe.HasMorePages;
+                        }
+                        e.Graphics.DrawImage(image, new Rectangle(Point.Empty, page.Size));
+                    }
+                };
                 doc.Print();
             }
             if (WriteLog != null) WriteLog(LogItemStyle.RptPrint, operate, note1, note2);
