@@ -64,6 +64,16 @@ public class CalibrationTests
         u.PrepareRltPeaks();
         Assert.Equal(new[] { "B", "C" }, u.RltPeaks.Select(p => p.name));
         Assert.Equal(100, u.RltPeaks.Sum(p => ((Peak)p).heightPer), 3);
+
+        // One peak a compound: A's window now holds the peaks at 2 and 6 min; 6 is nearer, 2 stays uncalibrated.
+        a.PeakRT = 5.5f;
+        a.timeWidth = 8;
+        u.calcu.ResultStyle = 0;
+        u.calcu.HideInternal = false;
+        u.PrepareRltPeaks();
+        Assert.Equal(new[] { "", "B", "A", "C" }, u.RltPeaks.Select(p => p.name));
+        Assert.Equal(6, Pk("A").pkv.X, 1);
+        Assert.Equal(u.RltPeaks[0].area * 500, u.RltPeaks[0].amount, 1);
     }
 
     [Fact]

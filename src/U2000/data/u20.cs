@@ -46,7 +46,8 @@ namespace U2000.data
                 foreach (var mc in analyse.Integral.mcs) analyse.Execute(mc, detector_unit);
             PrepareRltPeaks();
         }
-        /// <summary>结果峰: 峰属于峰顶落在其 PeakRT ± timeWidth/2 内的组分(多个则最近者); 算出各峰的含量, 组,
+        /// <summary>结果峰: 峰属于峰顶落在其 PeakRT ± timeWidth/2 内的组分(多个则最近者), 一个组分只取其中离 PeakRT
+        /// 最近的峰, 其余峰为未校准峰; 算出各峰的含量, 组,
         /// 信噪比及自定义列, 按 calcu.ResultStyle 选出结果峰, 再算各峰占结果峰的百分比
         /// </summary>
         public virtual void PrepareRltPeaks()
@@ -54,6 +55,8 @@ namespace U2000.data
             var peaks = analyse.mpeaks;
             foreach (var pk in peaks)
                 pk.cmpd = cmpds.List.Where(c => Math.Abs(pk.pkv.X - c.PeakRT) <= c.timeWidth / 2).OrderBy(c => Math.Abs(pk.pkv.X - c.PeakRT)).FirstOrDefault();
+            foreach (var pk in peaks.Where(p => p.cmpd != null).GroupBy(p => p.cmpd).SelectMany(g => g.OrderBy(p => Math.Abs(p.pkv.X - g.Key.PeakRT)).Skip(1)).ToList())
+                pk.cmpd = null;
             Func<Cmpd, peak> find = c => peaks.Find(p => p.cmpd == c);
             Func<peak, RespStyle, float> resp = (p, style) => style == RespStyle.Area ? p.area : p.height;
             foreach (var pk in peaks)
