@@ -18,7 +18,7 @@ static class Program
     static DataGridView Grid(bool rowHeaders, params string[] columns)
     {
         var gv = new DataGridView { RowHeadersVisible = rowHeaders };
-        foreach (var c in columns) gv.Columns.Add(c, c.Substring(c.StartsWith("clm") ? 3 : 4));
+        foreach (var c in columns) gv.Columns.Add(c, c.Substring(c.TakeWhile(char.IsLower).Count()));
         return gv;
     }
 
