@@ -112,6 +112,8 @@ public class DrawTests
             Assert.Equal(255, mid(0, panel).R);
             // 2 draws the width construction instead.
             Assert.Equal(255, mid(2, panel).R);
+            // A plain FrameDis has no pk_show: the selected peak is drawn without its width construction.
+            using (var g = Graphics.FromImage(new Bitmap(W, H))) u.Draw(new FrameDis(g, new Rectangle(0, 0, W, H), u.method.GraphOpt) { disLg = view }, true);
             ((Peak)u.analyse.mpeaks[0]).selected = false;
             Assert.Equal(255, mid(1, panel).R);
         }

@@ -400,10 +400,10 @@ namespace Common.Data
                     if (opt.PkHeight)
                         dis.DrawString(pk.height.ToString(), ref point, color, pk.Positive, false);
 
-                    // The width construction is drawn only for the selected peak when pk_show is
-                    // 2.
+                    // The width construction is drawn only for the selected peak when a U20Dis's
+                    // pk_show is 2.
                     var dis2 = dis as U20Dis;
-                    if (pk.selected && dis2.pk_show == 2)
+                    if (pk.selected && dis2 != null && dis2.pk_show == 2)
                     {
                         // Width style 0 marks four width points and draws a bracket. Each lower
                         // end is pushed outward by at most 5 or 10% of its height gap. Example for
@@ -528,16 +528,19 @@ namespace Common.Data
         /// </summary>
         private string tempTarget;
         private IU2000Server tempProxy;
+        private ChannelFactory<IU2000Server> tempFactory;
         /// <summary>
         /// Returns the cached channel when the trimmed target matches. Otherwise it builds an
-        /// address from the target with a fixed port and path, creates a new channel and replaces
-        /// the cache.
+        /// address from the target with a fixed port and path, aborts the cached factory and its
+        /// channel, creates a new channel and replaces the cache.
         /// </summary>
         private IU2000Server NewProxy(string target)
         {
             if (target.Trim() == tempTarget) return tempProxy;
             string address = target.Trim() + ":8000/U2000";
+            tempFactory?.Abort();
             ChannelFactory<IU2000Server> factory = new ChannelFactory<IU2000Server>(Backup.NewBinding(), new System.ServiceModel.EndpointAddress(address));
+            tempFactory = factory;
             tempProxy = factory.CreateChannel();
             tempTarget = target.Trim();
             return tempProxy;
@@ -626,6 +629,7 @@ namespace Common.Data
                 if (command == 3)
                 {
                     TransFileMessage download = proxy.DownLoad(tfm);
+                    using (download.stream)
                     switch (download.RetResult)
                     {
                         case "ERROR":
@@ -2247,7 +2251,7 @@ namespace Common.Data
             }
         }
         /// <summary>
-        /// Owner text as read from the file.
+        /// Owner text as read from the file or last recorded in the history.
         /// </summary>
         private string U2000_current_str;
         /// <summary>
@@ -2263,6 +2267,7 @@ namespace Common.Data
             item += "|" + dt.ToLongDateString() + " " + dt.ToLongTimeString();
             item += "|" + str;
             U2000_currents.Add(item);
+            U2000_current_str = str;
         }
         #endregion
 
