@@ -156,7 +156,7 @@ namespace Common.ICtrls
             // treats null as empty.
             string t = style + Style + "|&+";
             t = t + column + Columns + "|&+";
-            if (Aligns != null)
+            if (Aligns != null && Aligns.Length > 0)
             {
                 string ss = "";
                 for (int i = 0; i < Aligns.Length; i++) ss = ss + "|" + Aligns[i].ToString();
