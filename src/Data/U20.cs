@@ -195,8 +195,7 @@ namespace Common.Data
         /// </summary>
         public void DrawShadow(U20Dis dis)
         {
-            var u20 = dis as U20Dis;
-            if (u20 != null && u20.OffsetDis) return;
+            if (dis.OffsetDis) return;
 
             if (dis.auxStyle == AuxStyle.icGradient)
             {
@@ -250,8 +249,8 @@ namespace Common.Data
             var color = dis.Single ? SiglColor : MultiColor;
             PointF[] ss;
 
-            var u20 = dis as U20Dis;
-            if (u20 != null && u20.OffsetDis)
+            var u20Dis = dis as U20Dis;
+            if (u20Dis != null && u20Dis.OffsetDis)
             {
                 CurDisLg = dis.disLg;
                 CurAuxStyle = AuxStyle.None;
@@ -264,9 +263,8 @@ namespace Common.Data
                 return;
             }
 
-            // Equivalent to "single and not printing": only an on-screen single view updates the
-            // recorded view and auxiliary style.
-            if (!(dis.IsPrint || !dis.Single))
+            // Only an on-screen single view updates the recorded view and auxiliary style.
+            if (dis.Single && !dis.IsPrint)
             {
                 CurDisLg = dis.disLg;
                 CurAuxStyle = dis.auxStyle;
@@ -308,26 +306,24 @@ namespace Common.Data
                     dis.DrawLines(color, ss, IcTable.ds_item(ipen++));
                     // Labels are placed only when several curves share the style; a single curve
                     // is named by RetAuxTxt instead.
-                    int num = RetAuxNum(dis.auxStyle);
-                    if (num <= 1 || ss == null || ss.Length < 2) continue;
+                    if (RetAuxNum(dis.auxStyle) <= 1 || ss == null || ss.Length < 2) continue;
                     // The label box size is measured once per curve; its position then tries each
                     // curve point in turn.
                     rect.Size = dis.g.MeasureString(scAuxis[i].name, dis.opt.Font);
                     for (int k = 0; k < ss.Length; k++)
                     {
                         rect.Location = ss[k];
-                        // Despite its name, "exists" means the spot is free. The label goes at the
-                        // first curve point whose box overlaps no earlier label; labels collect
-                        // across all curves of this draw. A curve with no free point gets no
-                        // label.
-                        bool exists = true;
+                        // The label goes at the first curve point whose box overlaps no earlier
+                        // label; labels collect across all curves of this draw. A curve with no
+                        // free point gets no label.
+                        bool free = true;
                         for (int j = 0; j < labels.Length; j++)
                             if (labels[j].IntersectsWith(rect))
                             {
-                                exists = false;
+                                free = false;
                                 break;
                             }
-                        if (!exists) continue;
+                        if (!free) continue;
                         dis.DrawStringL(scAuxis[i].name, rect.Location, color);
                         gbl.Append(ref labels, rect);
                         break;
@@ -353,29 +349,22 @@ namespace Common.Data
                 dis.DrawLines(Gbl.OffColor(color, 120), ss, DashStyle.Solid);
             }
 
-            var _dis = dis as U20Dis;
             // nd_show 1 selects the noise parallels and any other non-zero value selects the drift
             // parallels; they are shifted by the smoothed curve's offset so they line up with the
             // drawn trace.
-            if (_dis != null && _dis.nd_show != 0)
+            if (u20Dis != null && u20Dis.nd_show != 0)
             {
-                var ds = _dis.nd_show == 1 ? analyse.parallelENs : analyse.parallelEDs;
+                var ds = u20Dis.nd_show == 1 ? analyse.parallelENs : analyse.parallelEDs;
                 if (ds != null)
                     for (int i = 0; i < ds.Length; i++)
-                        _dis.DrawParallel(ds[i], scSmooth.offset);
+                        u20Dis.DrawParallel(ds[i], scSmooth.offset);
             }
             // Fraction boundaries are sample indices; RetDot turns each into a point, with mark
             // styles 6 for starts and 7 for ends.
-            foreach (int x in analyse.frac_starts)
-            {
-                int i = x;
+            foreach (int i in analyse.frac_starts)
                 dis.DrawMark(true, analyse.RetDot(i), color, 6);
-            }
-            foreach (int x in analyse.frac_ends)
-            {
-                int i = x;
+            foreach (int i in analyse.frac_ends)
                 dis.DrawMark(true, analyse.RetDot(i), color, 7);
-            }
             // Peak start, end and apex are marked with styles -1, 1 and 0; the apex is red for
             // positive and blue for negative peaks. Each enabled label is stacked from the apex
             // through the ref point, so the order here is the stacking order.
@@ -402,8 +391,7 @@ namespace Common.Data
 
                     // The width construction is drawn only for the selected peak when a U20Dis's
                     // pk_show is 2.
-                    var dis2 = dis as U20Dis;
-                    if (pk.selected && dis2 != null && dis2.pk_show == 2)
+                    if (pk.selected && u20Dis != null && u20Dis.pk_show == 2)
                     {
                         // Width style 0 marks four width points and draws a bracket. Each lower
                         // end is pushed outward by at most 5 or 10% of its height gap. Example for
