@@ -527,9 +527,8 @@ namespace Common.Data
             if (target.Trim() == tempTarget) return tempProxy;
             string address = target.Trim() + ":8000/U2000";
             tempFactory?.Abort();
-            ChannelFactory<IU2000Server> factory = new ChannelFactory<IU2000Server>(Backup.NewBinding(), new System.ServiceModel.EndpointAddress(address));
-            tempFactory = factory;
-            tempProxy = factory.CreateChannel();
+            tempFactory = new ChannelFactory<IU2000Server>(Backup.NewBinding(), new EndpointAddress(address));
+            tempProxy = tempFactory.CreateChannel();
             tempTarget = target.Trim();
             return tempProxy;
         }
@@ -635,10 +634,9 @@ namespace Common.Data
                             int i = 2;
                             while (File.Exists(file)) file = path + "\\" + fname + "(" + i++ + ")" + ext;
 
-                            string target2 = target, folder2 = folder, name2 = name;
                             // The file is not saved byte for byte; DownSave parses it and rewrites
                             // it with the backup coordinates recorded.
-                            DownSave(download.stream, file, target2, folder2, name2);
+                            DownSave(download.stream, file, target, folder, name);
 
                             BackupGetFile = file;
                             break;
@@ -691,7 +689,7 @@ namespace Common.Data
             List<byte> bytes = new List<byte>();
             byte[] buffer = new byte[4096];
             int ctr = 0;
-            while ((ctr = stream.Read(buffer, 0, 4096)) > 0)
+            while ((ctr = stream.Read(buffer, 0, buffer.Length)) > 0)
             {
                 // Copies only the ctr bytes actually read, since the last block is usually shorter
                 // than the buffer.
@@ -704,8 +702,6 @@ namespace Common.Data
             {
                 U20 u20 = new U20();
                 u20.login = Gbl.users[0];//赋upload文件所有者为server管理员，防止lock; login不存盘，不被改写
-                ms.Seek(0, SeekOrigin.Begin);
-                br = new BinaryReader(ms);
                 u20.Read(br, false);
 
                 u20.BackupTarget = target;
