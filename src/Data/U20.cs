@@ -869,9 +869,9 @@ namespace Common.Data
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
             GraphOpt opt = method.GraphOpt;
             ReportEdit rptEdit = method.ReportEdit;
-            RptPage pylon = rptEdit.Page;
+            RptPage page = rptEdit.Page;
             string item = null, value = null;
-            MyPrinter.HeaderFooter(g, pylon, margin, pgno, login, rptAssist);
+            MyPrinter.HeaderFooter(g, page, margin, pgno, login, rptAssist);
 
             float y = margin.Top + 5;
             if (pgno == 0)
@@ -879,7 +879,7 @@ namespace Common.Data
                 // Runs made by this program are titled by their experiment title; imported runs
                 // show the bracketed file name.
                 string title = IsMy ? experiment_title : "[" + Path.GetFileName(fullname) + "]";
-                MyPrinter.Title(g, pylon, margin, title, ref y);
+                MyPrinter.Title(g, page, margin, title, ref y);
                 // Clearing the cached tables on the first page makes each pass rebuild them from
                 // current settings.
                 ppsItgGlobal = ppsItgTimeProg = ppsItgManual = null;
@@ -891,15 +891,15 @@ namespace Common.Data
             if (pgno == 0)
             {
                 item = PrefixName + Txts.Common.File; value = fullname;
-                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                 if (background != null)
                 {
                     item = Txts.Common.BkgndFile; value = background.file;
-                    if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                    if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                 }
             }
-            if (pgno == 0 && pylon.SysInfo)
-                if (!MyPrinter.SysInfo(g, pylon, margin, ref y)) return false;
+            if (pgno == 0 && page.SysInfo)
+                if (!MyPrinter.SysInfo(g, page, margin, ref y)) return false;
             if (rptEdit.ExpInfo)
             {
                 if (!eiPrint.Print(g, margin, ref y)) return false;
@@ -926,10 +926,10 @@ namespace Common.Data
                             // on following pages, continue from ppi and ri.
                             if (ppsItgGlobal == null)
                             {
-                                ppsItgGlobal = get_ppsItgGlobal(g, pylon.ValueFont);
+                                ppsItgGlobal = get_ppsItgGlobal(g, page.ValueFont);
                                 ppi = 0; ri = -1;
                             }
-                            if (ppsItgGlobal != null && !MyPrinter.Table(0, g, pylon, margin, ppsItgGlobal, ref ppi, ref ri, ref y)) return false;
+                            if (ppsItgGlobal != null && !MyPrinter.Table(0, g, page, margin, ppsItgGlobal, ref ppi, ref ri, ref y)) return false;
                         }
                         break;
                     case 2://定时积分
@@ -937,10 +937,10 @@ namespace Common.Data
                         {
                             if (ppsItgTimeProg == null)
                             {
-                                ppsItgTimeProg = get_ppsItgTimeProg(g, pylon.ValueFont);
+                                ppsItgTimeProg = get_ppsItgTimeProg(g, page.ValueFont);
                                 ppi = 0; ri = -1;
                             }
-                            if (ppsItgTimeProg != null && !MyPrinter.Table(0, g, pylon, margin, ppsItgTimeProg, ref ppi, ref ri, ref y)) return false;
+                            if (ppsItgTimeProg != null && !MyPrinter.Table(0, g, page, margin, ppsItgTimeProg, ref ppi, ref ri, ref y)) return false;
                         }
                         break;
                     case 3://手动积分
@@ -948,10 +948,10 @@ namespace Common.Data
                         {
                             if (ppsItgManual == null)
                             {
-                                ppsItgManual = get_ppsItgManual(g, pylon.ValueFont);
+                                ppsItgManual = get_ppsItgManual(g, page.ValueFont);
                                 ppi = 0; ri = -1;
                             }
-                            if (ppsItgManual != null && !MyPrinter.Table(0, g, pylon, margin, ppsItgManual, ref ppi, ref ri, ref y)) return false;
+                            if (ppsItgManual != null && !MyPrinter.Table(0, g, page, margin, ppsItgManual, ref ppi, ref ri, ref y)) return false;
                         }
                         break;
                     case 4://标品列表
@@ -959,10 +959,10 @@ namespace Common.Data
                         {
                             if (ppsCmpds == null)
                             {
-                                ppsCmpds = get_ppsCmpds(g, pylon.ValueFont);
+                                ppsCmpds = get_ppsCmpds(g, page.ValueFont);
                                 ppi = 0; ri = -1;
                             }
-                            if (ppsCmpds != null && !MyPrinter.Table(0, g, pylon, margin, ppsCmpds, ref ppi, ref ri, ref y)) return false;
+                            if (ppsCmpds != null && !MyPrinter.Table(0, g, page, margin, ppsCmpds, ref ppi, ref ri, ref y)) return false;
                         }
                         break;
                     // Three single-line settings; if one does not fit, the page ends and the same
@@ -981,7 +981,7 @@ namespace Common.Data
                                 case 7: item = Txts.Compounds.AmtUnit;
                                     value = cmpds.AmtUnit; break;
                             }
-                            if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                            if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                         }
                         break;
                     // Loops over compounds with cmpdn and cmpdi as resume points, so a compound
@@ -1005,7 +1005,7 @@ namespace Common.Data
                                                 // The format appends the retention time, so PeakRT
                                                 // 2.5 gives "name - [2.500 min]".
                                                 item = Txts.Compounds.CmpdName; value = cmpd.name + cmpd.PeakRT.ToString(" - [0.000 min]");
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                         case 1:
@@ -1019,38 +1019,38 @@ namespace Common.Data
                                             {
                                                 if (ppsCalibLevels == null)
                                                 {
-                                                    ppsCalibLevels = get_ppsCalibLevels(g, pylon.ValueFont, cmpd);
+                                                    ppsCalibLevels = get_ppsCalibLevels(g, page.ValueFont, cmpd);
                                                     ppi = 0; ri = -1;
                                                 }
-                                                if (ppsCalibLevels != null && !MyPrinter.Table(0, g, pylon, margin, ppsCalibLevels, ref ppi, ref ri, ref y)) return false;
+                                                if (ppsCalibLevels != null && !MyPrinter.Table(0, g, page, margin, ppsCalibLevels, ref ppi, ref ri, ref y)) return false;
                                             }
                                             break;
                                         case 3:
                                             if (rptEdit.CalFucAttrib)
                                             {
                                                 item = Txts.Compounds.CurveFit; value = Common.MethodUC.CompoundsUC.RetCurveFit(cmpd.func.curveFit);
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                         case 4:
                                             if (rptEdit.CalFucAttrib)
                                             {
                                                 item = Txts.Compounds.OriStyle; value = Common.MethodUC.CompoundsUC.RetOriStyle(cmpd.func.original);
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                         case 5:
                                             if (rptEdit.CalFucAttrib)
                                             {
                                                 item = Txts.Compounds.Equation; value = cmpd.func.GetEquationStr();
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                         case 6:
                                             if (rptEdit.CalFucAttrib)
                                             {
                                                 item = Txts.Compounds.CorrFactor; value = cmpd.func.GetCorrFactorTxt();
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                         case 7:
@@ -1059,7 +1059,7 @@ namespace Common.Data
                                                 item = Txts.Compounds.Residuum;
                                                 string func = MyPrinter.funcdis.LinkFunc(method.Compounds, cmpd);
                                                 value = cmpd.func.GetResiduumTxt(func);
-                                                if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                                                if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                                             }
                                             break;
                                     }
@@ -1157,7 +1157,7 @@ namespace Common.Data
                                 case 18: item = value = ""; break;
                             }
                             if (string.IsNullOrEmpty(item)) break;
-                            if (!MyPrinter.String(g, pylon, margin, ref y, item, value)) return false;
+                            if (!MyPrinter.String(g, page, margin, ref y, item, value)) return false;
                         }
                         break;
                     case 19://结果表格
@@ -1165,10 +1165,10 @@ namespace Common.Data
                         {
                             if (ppsResult == null)
                             {
-                                ppsResult = get_ppsResult(g, pylon.ValueFont);
+                                ppsResult = get_ppsResult(g, page.ValueFont);
                                 ppi = 0; ri = -1;
                             }
-                            if (ppsResult != null && !MyPrinter.Table(0, g, pylon, margin, ppsResult, ref ppi, ref ri, ref y)) return false;
+                            if (ppsResult != null && !MyPrinter.Table(0, g, page, margin, ppsResult, ref ppi, ref ri, ref y)) return false;
                         }
                         break;
                     // The audit section prints the archive chain one archive at a time, reusing ri
