@@ -1678,7 +1678,6 @@ namespace Common.Data
         private string CalcuMake()
         {
             if (!gbl.HasDog) return "";
-            List<byte> bytes = new List<byte>();
             MemoryStream ms = new MemoryStream();
             BinaryWriter bw = new BinaryWriter(ms);
             try
@@ -1798,8 +1797,7 @@ namespace Common.Data
                 else if (extl == ".cdf")
                 {
                     var cdf = new cdf();
-                    // The base-class loader is called through the aia cast.
-                    if (!((aia)cdf).Load(file, false))
+                    if (!cdf.Load(file, false))
                         return false;
                     experiment_title = cdf.experiment_title;
                     separation_experiment_type = cdf.separation_experiment_type;
