@@ -13,7 +13,7 @@ namespace Common.Data
         protected override peak NewPeak() { return new Peak(); }
     }
 
-    public class Peak : peak, IDisposable
+    public class Peak : peak
     {
         public bool selected;
 
@@ -31,8 +31,5 @@ namespace Common.Data
             int i = (int)Math.Round((point.X - n1v.X) / (n2v.X - n1v.X) * (vs.Length - 1));
             return Math.Min(vs[i], bs[i]) <= point.Y && point.Y <= Math.Max(vs[i], bs[i]);
         }
-        /// <summary>峰不持有外部资源, 释放后仍完整可用
-        /// </summary>
-        public void Dispose() { }
     }
 }

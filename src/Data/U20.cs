@@ -2400,48 +2400,44 @@ namespace Common.Data
             base.PrepareRltPeaks();
             for (int i = 0; i < analyse.mpeaks.Count; i++)
             {
-                using (Peak pk = analyse.mpeaks[i] as Peak)
+                var pk = analyse.mpeaks[i] as Peak;
+                if (pk.cmpd != null)
                 {
-                    if (pk.cmpd != null)
-                    {
-                        pk.name = pk.cmpd.name;
-                        continue;
-                    }
-
-                    // Matching limit in minutes, the unit of pkv.X.
-                    const float MinutesMax = 0.5f;
-                    pk.name = "";
-                    pk.manu_name = null;
-                    float time = pk.pkv.X;
-                    float minutes_min = float.MaxValue;
-                    int idx = -1;
-                    for (int j = 0; j < manu_names.Count; j++)
-                    {
-                        float t = Math.Abs(manu_names[j].time - time);
-                        if (t < minutes_min)
-                        {
-                            minutes_min = t;
-                            idx = j;
-                        }
-                    }
-                    // No names, or nearest name 0.5 min or farther away: the peak keeps an empty
-                    // name.
-                    if (idx == -1 || minutes_min >= MinutesMax) continue;
-                    U2000.data.ManuName mn = manu_names[idx];
-                    bool conflict = false;
-                    for (int j = 0; j < analyse.mpeaks.Count; j++)
-                    {
-                        using (Peak conf = analyse.mpeaks[j] as Peak)
-                        {
-                            if (j == i) continue;
-                            if (Math.Abs(conf.pkv.X - mn.time) >= minutes_min) continue;
-                            conflict = true;
-                            break;
-                        }
-                    }
-                    if (conflict) continue;
-                    pk.name = pk.manu_name = mn.name;
+                    pk.name = pk.cmpd.name;
+                    continue;
                 }
+
+                // Matching limit in minutes, the unit of pkv.X.
+                const float MinutesMax = 0.5f;
+                pk.name = "";
+                pk.manu_name = null;
+                float time = pk.pkv.X;
+                float minutes_min = float.MaxValue;
+                int idx = -1;
+                for (int j = 0; j < manu_names.Count; j++)
+                {
+                    float t = Math.Abs(manu_names[j].time - time);
+                    if (t < minutes_min)
+                    {
+                        minutes_min = t;
+                        idx = j;
+                    }
+                }
+                // No names, or nearest name 0.5 min or farther away: the peak keeps an empty
+                // name.
+                if (idx == -1 || minutes_min >= MinutesMax) continue;
+                U2000.data.ManuName mn = manu_names[idx];
+                bool conflict = false;
+                for (int j = 0; j < analyse.mpeaks.Count; j++)
+                {
+                    var conf = analyse.mpeaks[j] as Peak;
+                    if (j == i) continue;
+                    if (Math.Abs(conf.pkv.X - mn.time) >= minutes_min) continue;
+                    conflict = true;
+                    break;
+                }
+                if (conflict) continue;
+                pk.name = pk.manu_name = mn.name;
             }
         }
         /// <summary>
