@@ -12,28 +12,28 @@ namespace Common
 {
     #region 备份传输
 
-    /// <summary>Backup交互协议常值Class
+    /// <summary>备份交互协议的常量
     /// </summary>
     public class Backup
     {
-        /// <summary>服务器消息前缀Const值
+        /// <summary>服务器消息前缀
         /// </summary>
         public const string Server = "SERVER: ";
-        /// <summary>Success的回应Const值
+        /// <summary>成功的回应
         /// </summary>
         public const string Success = "SUCCESS";
-        /// <summary>ERROR的回应Const值
+        /// <summary>出错的回应
         /// </summary>
         public const string Error = "ERROR";
 
-        /// <summary>默认2的MB大小
+        /// <summary>文件大小上限, 2MB
         /// </summary>
         public const int MaxFileSize = 2 * 1024 * 1024;        
         /// <summary>缓冲值, 20M
         /// </summary>
         private const int MaxBufferSize = 20 * 1024 * 1024;
 
-        /// <summary>Backup交互必定是Buffered模式的NewBinding方法
+        /// <summary>备份交互所用的绑定, 必定是 Buffered 模式
         /// </summary>
         public static BasicHttpBinding NewBinding()
         {
